@@ -27,11 +27,31 @@ namespace MiniRadioPlusWin
             listView.Columns.Add("Title", 250);
             listView.Columns.Add("Genre", 150);
             MenuStrip menu = new MenuStrip();
+            menu.Items.Add("Add", null, (sender, e) =>
+            {
+                string station = AddDialog.AddDialog.ShowDialogs();
+                if (station == "") return;
+                string[] fields = station.Split('|');
+                db.AddToDb(fields[0], fields[1], fields[2], fields[3], fields[4], fields[5], int.Parse(fields[6]));
+                ShowStations();
+            });
+            menu.Items.Add("Remove", null, (sender, e) =>
+            {
+                if (listView.SelectedItems.Count == 0) return;
+                db.RemovFromDb(listView.SelectedItems[0].Text);
+                ShowStations();
+            });
             menu.Items.Add("About", null, (sender, e) => { new AboutDialog(); });
 
             Controls.Add(listView);
             Controls.Add(menu);
             MainMenuStrip = menu;
+            ShowStations();
+        }
+
+        void ShowStations()
+        {
+            listView.Items.Clear();
             db.RadioFromDb2ListView(listView, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "stations.db"));
         }
     }

@@ -1,4 +1,7 @@
 using System;
+using System.Data.SQLite;
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -56,6 +59,26 @@ namespace MiniRadioPlusWin.Tests
             timer.Start();
         }
 
+        // Fills the add dialog's boxes in order, lets drop act on its picture box, and clicks Ok.
+        static void AddStation(MainForm form, string[] fields, Action<PictureBox> drop = null)
+        {
+            OnDialog(dialog =>
+            {
+                TextBox[] boxes = dialog.Controls.OfType<TextBox>().ToArray();
+                for (int i = 0; i < fields.Length; i++) boxes[i].Text = fields[i];
+                if (drop != null) drop(dialog.Controls.OfType<PictureBox>().Single());
+                dialog.Controls.OfType<Button>().Single().PerformClick();
+            });
+            Command(form, "Add").PerformClick();
+        }
+
+        static DragDropEffects Drag(Control control, string handler, IDataObject data)
+        {
+            DragEventArgs args = new DragEventArgs(data, 0, 0, 0, DragDropEffects.All, DragDropEffects.None);
+            typeof(Control).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { args });
+            return args.Effect;
+        }
+
         [Fact]
         public void StartListsEveryStoredStationAsTitleAndGenre()
         {
@@ -77,6 +100,65 @@ namespace MiniRadioPlusWin.Tests
             Command(new MainForm(), "About").PerformClick();
 
             Assert.StartsWith("v" + typeof(MainForm).Assembly.GetName().Version + Environment.NewLine, text);
+        }
+
+        [Fact]
+        public void AddSavesTheConfirmedStationAndClosingAddsNothing()
+        {
+            MainForm form = new MainForm();
+            OnDialog(dialog => dialog.Close());
+            Command(form, "Add").PerformClick();
+            Assert.Empty(Rows(form));
+
+            AddStation(form, new[] { "Jazz FM", "http://127.0.0.1/jazz", "UK", "Jazz", "http://127.0.0.1/" });
+
+            Assert.Equal(new[] { "Jazz FM|Jazz" }, Rows(form));
+            SQLiteDataReader row = new SQLiteCommand("SELECT * FROM stations", store.sqliteConnection).ExecuteReader();
+            Assert.True(row.Read());
+            Assert.Equal("Jazz FM|http://127.0.0.1/jazz|UK|Jazz|http://127.0.0.1/||0",
+                string.Join("|", Enumerable.Range(0, 7).Select(i => row[i].ToString())));
+        }
+
+        [Fact]
+        public void DroppedImageShowsAndIsSavedAsBase64Png()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "logo.gif");
+            using (Bitmap image = new Bitmap(12, 7)) image.Save(file, ImageFormat.Gif);
+            DragDropEffects refused = DragDropEffects.All, accepted = DragDropEffects.None;
+            Size shown = Size.Empty;
+
+            AddStation(new MainForm(), new[] { "Jazz FM" }, pictureBox =>
+            {
+                refused = Drag(pictureBox, "OnDragEnter", new DataObject(DataFormats.Text, file));
+                IDataObject files = new DataObject(DataFormats.FileDrop, new[] { file });
+                accepted = Drag(pictureBox, "OnDragEnter", files);
+                Drag(pictureBox, "OnDragDrop", files);
+                shown = pictureBox.Image.Size;
+            });
+
+            Assert.Equal(DragDropEffects.None, refused);
+            Assert.Equal(DragDropEffects.All, accepted);
+            Assert.Equal(new Size(12, 7), shown);
+            Image logo = store.GetLogoFromDb("Jazz FM");
+            Assert.Equal(ImageFormat.Png, logo.RawFormat);
+            Assert.Equal(new Size(12, 7), logo.Size);
+        }
+
+        [Fact]
+        public void RemoveDeletesTheSelectedStationAndNothingWithoutSelection()
+        {
+            store.AddToDb("Jazz FM", "http://127.0.0.1/jazz", "UK", "Jazz", "", "", 0);
+            store.AddToDb("Rock One", "http://127.0.0.1/rock", "US", "Rock", "", "", 0);
+            MainForm form = new MainForm();
+            form.Show();
+            Command(form, "Remove").PerformClick();
+            Assert.Equal(2, Rows(form).Length);
+
+            List(form).Items[0].Selected = true;
+            Command(form, "Remove").PerformClick();
+
+            Assert.Equal(new[] { "Rock One|Rock" }, Rows(form));
+            Assert.Equal("", store.GetUrlFromDB("Jazz FM"));
         }
     }
 }

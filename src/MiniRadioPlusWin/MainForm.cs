@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Drawing;
 using System.Windows.Forms;
+using LibVLCSharp.Shared;
 
 namespace MiniRadioPlusWin
 {
@@ -11,6 +13,8 @@ namespace MiniRadioPlusWin
     {
         DB db = new DB();
         ListView listView;
+        LibVLC libVLC = new LibVLC();
+        MediaPlayer player;
 
         public MainForm()
         {
@@ -19,13 +23,36 @@ namespace MiniRadioPlusWin
             Height = 400;
             listView = new ListView()
             {
-                Dock = DockStyle.Fill,
+                Dock = DockStyle.Left,
+                Width = 390,
                 View = View.Details,
                 FullRowSelect = true,
                 MultiSelect = false
             };
             listView.Columns.Add("Title", 250);
-            listView.Columns.Add("Genre", 150);
+            listView.Columns.Add("Genre", 120);
+            PictureBox logo = new PictureBox()
+            {
+                Left = 395,
+                Top = 30,
+                Size = new Size(90, 90),
+                SizeMode = PictureBoxSizeMode.StretchImage
+            };
+            player = new MediaPlayer(libVLC);
+            listView.ItemActivate += (sender, e) =>
+            {
+                string title = listView.SelectedItems[0].Text;
+                player.Play(new Media(libVLC, db.GetUrlFromDB(title), FromType.FromLocation));
+                try
+                {
+                    logo.Image = db.GetLogoFromDb(title);
+                }
+                catch (ArgumentException)
+                {
+                    // A station saved without a logo has empty logo text.
+                    logo.Image = null;
+                }
+            };
             MenuStrip menu = new MenuStrip();
             menu.Items.Add("Add", null, (sender, e) =>
             {
@@ -41,9 +68,11 @@ namespace MiniRadioPlusWin
                 db.RemovFromDb(listView.SelectedItems[0].Text);
                 ShowStations();
             });
+            menu.Items.Add("Stop", null, (sender, e) => { player.Stop(); });
             menu.Items.Add("About", null, (sender, e) => { new AboutDialog(); });
 
             Controls.Add(listView);
+            Controls.Add(logo);
             Controls.Add(menu);
             MainMenuStrip = menu;
             ShowStations();

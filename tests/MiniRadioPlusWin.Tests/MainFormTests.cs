@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using LibVLCSharp.Shared;
 using Xunit;
 
 namespace MiniRadioPlusWin.Tests
@@ -72,10 +73,15 @@ namespace MiniRadioPlusWin.Tests
             Command(form, "Add").PerformClick();
         }
 
+        static void Call(object target, Type type, string method, object args)
+        {
+            type.GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, new[] { args });
+        }
+
         static DragDropEffects Drag(Control control, string handler, IDataObject data)
         {
             DragEventArgs args = new DragEventArgs(data, 0, 0, 0, DragDropEffects.All, DragDropEffects.None);
-            typeof(Control).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { args });
+            Call(control, typeof(Control), handler, args);
             return args.Effect;
         }
 
@@ -159,6 +165,45 @@ namespace MiniRadioPlusWin.Tests
 
             Assert.Equal(new[] { "Rock One|Rock" }, Rows(form));
             Assert.Equal("", store.GetUrlFromDB("Jazz FM"));
+        }
+
+        [Fact]
+        public void ChoosingAStationPlaysItAndShowsItsLogoAndStopStops()
+        {
+            // Three seconds of 8 kHz 8-bit mono silence.
+            string wav = Path.Combine(Path.GetTempPath(), "silence.wav");
+            using (BinaryWriter w = new BinaryWriter(File.Create(wav)))
+            {
+                w.Write("RIFF".ToCharArray()); w.Write(36 + 24000); w.Write("WAVEfmt ".ToCharArray()); w.Write(16);
+                w.Write((short)1); w.Write((short)1); w.Write(8000); w.Write(8000); w.Write((short)1); w.Write((short)8);
+                w.Write("data".ToCharArray()); w.Write(24000); w.Write(Enumerable.Repeat((byte)128, 24000).ToArray());
+            }
+            string url = new Uri(wav).AbsoluteUri;
+            using (Bitmap image = new Bitmap(12, 7))
+                store.AddToDb("Jazz FM", url, "", "", "", AddDialog.AddDialog.ImageToBase64(image, ImageFormat.Png), 0);
+            store.AddToDb("Rock One", url, "", "", "", "", 0);
+            MainForm form = new MainForm();
+            form.Show();
+            MediaPlayer player = (MediaPlayer)typeof(MainForm).GetField("player", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+            PictureBox logo = form.Controls.OfType<PictureBox>().Single();
+            Action<int> choose = row =>
+            {
+                List(form).Items[row].Selected = true;
+                Call(List(form), typeof(ListView), "OnItemActivate", EventArgs.Empty);
+                System.Threading.SpinWait.SpinUntil(() => player.IsPlaying || player.State == VLCState.Error, 5000);
+            };
+
+            choose(0);
+            Assert.Equal(new Size(12, 7), logo.Image.Size);
+            Assert.Equal(url, player.Media.Mrl);
+            Assert.Equal(VLCState.Playing, player.State);
+
+            Command(form, "Stop").PerformClick();
+            Assert.Equal(VLCState.Stopped, player.State);
+
+            choose(1);
+            Assert.Null(logo.Image);
+            Assert.Equal(VLCState.Playing, player.State);
         }
     }
 }

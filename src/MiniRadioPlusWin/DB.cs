@@ -72,6 +72,8 @@ namespace MiniRadioPlusWin
             {
                 logoBase64 = rdr["logo"].ToString();
             }
+            // A station saved without a logo, or a name with no match, has no image.
+            if (logoBase64 == "") return null;
             byte[] imageBytes = System.Convert.FromBase64String(logoBase64);
             MemoryStream ms = new MemoryStream(imageBytes, 0, imageBytes.Length);
             ms.Write(imageBytes, 0, imageBytes.Length);

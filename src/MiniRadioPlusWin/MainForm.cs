@@ -43,15 +43,7 @@ namespace MiniRadioPlusWin
             {
                 string title = listView.SelectedItems[0].Text;
                 player.Play(new Media(libVLC, db.GetUrlFromDB(title), FromType.FromLocation));
-                try
-                {
-                    logo.Image = db.GetLogoFromDb(title);
-                }
-                catch (ArgumentException)
-                {
-                    // A station saved without a logo has empty logo text.
-                    logo.Image = null;
-                }
+                logo.Image = db.GetLogoFromDb(title);
             };
             MenuStrip menu = new MenuStrip();
             menu.Items.Add("Add", null, (sender, e) =>

@@ -77,8 +77,11 @@ namespace AddDialog
             // Pressing Enter in any text box confirms the dialog too.
             AddDialog.AcceptButton = confirmation;
             // The text box values are read after the form closes.
-            if (AddDialog.ShowDialog() != DialogResult.OK) return "";
-            return txtTitle.Text + "|" + txtStreamUrl.Text + "|" + txtCountry.Text + "|" + txtGenre.Text + "|" + txtWebsite.Text+"|"+base64String+"|"+"0";
+            using (AddDialog)
+            {
+                if (AddDialog.ShowDialog() != DialogResult.OK) return "";
+                return txtTitle.Text + "|" + txtStreamUrl.Text + "|" + txtCountry.Text + "|" + txtGenre.Text + "|" + txtWebsite.Text+"|"+base64String+"|"+"0";
+            }
         }
 
         private static void pictureBox_DragDrop(object sender, DragEventArgs e)
@@ -89,7 +92,8 @@ namespace AddDialog
             foreach (string s in s1)
             {
                  // The logo is always stored as PNG text, whatever format the dropped file had.
-                 base64String = ImageToBase64(Image.FromFile(s), ImageFormat.Png); 
+                 using (Image image = Image.FromFile(s))
+                     base64String = ImageToBase64(image, ImageFormat.Png);
                  pictureBox.Image = Image.FromFile(s);
             }
         }

@@ -33,11 +33,13 @@ namespace MiniRadioPlusWin
                     ListViewItem listItem = new ListViewItem(itemStrings);
                     listView.Items.Add(listItem);
                 }
+                rdr.Close();
             }
             catch (SQLiteException ex)
             {
                 MessageBox.Show(ex.Message);
             }
+            cmd.Dispose();
             
         }
 
@@ -56,6 +58,8 @@ namespace MiniRadioPlusWin
             {
                 url = rdr["stream_url"].ToString();
             }
+            rdr.Close();
+            cmd.Dispose();
             return url;
         }
 
@@ -72,6 +76,8 @@ namespace MiniRadioPlusWin
             {
                 logoBase64 = rdr["logo"].ToString();
             }
+            rdr.Close();
+            cmd.Dispose();
             // A station saved without a logo, or a name with no match, has no image.
             if (logoBase64 == "") return null;
             byte[] imageBytes = System.Convert.FromBase64String(logoBase64);
